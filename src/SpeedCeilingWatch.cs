@@ -1,3 +1,4 @@
+using PeglinMaxSpeed.Core;
 using UnityEngine;
 
 namespace PeglinMaxSpeed
