@@ -86,7 +86,8 @@ public class LongPeg : MonoBehaviour
 // The predicted path of the orb, moved one step on at each DoUpdate.
 public class GhostOrbPachinko : MonoBehaviour
 {
-    private bool _isDummy;
+    // The battle's ghost orb is never a dummy here.
+    private bool _isDummy = false;
     public int steps;
 
     private void OnEnable()
@@ -96,7 +97,8 @@ public class GhostOrbPachinko : MonoBehaviour
 
     private void Update()
     {
-        DoUpdate(Physics2D.defaultPhysicsScene);
+        if (!_isDummy)
+            DoUpdate(Physics2D.defaultPhysicsScene);
     }
 
     public void DoUpdate(PhysicsScene2D physicsScene)

@@ -49,7 +49,8 @@ public class TimescaleManager : MonoBehaviour
     public bool isSpedUp { get; set; }
 
     private Player _player;
-    private bool _speedupToggleBlocked;
+    // Nothing in the stand-in game blocks toggling.
+    private bool _speedupToggleBlocked = false;
 
     private void Awake()
     {
