@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using PeglinMaxSpeed;
+using PeglinUI.SettingsMenu;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -36,13 +39,59 @@ namespace PeglinMaxSpeed.Tests
             PlayerPrefs.DeleteAll();
             Plugin.FixPhysics.Value = Plugin.HideSpeedWarning.Value = Plugin.CycleSpeeds.Value = true;
             Plugin.RememberSpeedup.Value = Plugin.EnableLogging.Value = true;
-            if (_scene != null)
-                UnityEngine.Object.Destroy(_scene);
             SceneManager.LoadScene("Empty");
             Time.timeScale = 1f;
-            _scene = FirstScene.Load();
+            LoadFirstScene();
         }
 
         public void Dispose() => Console.SetOut(_console);
+
+        protected static OptionsMenu Menu => _scene.GetComponentInChildren<OptionsMenu>(true);
+
+        // As a game start does: the first scene anew, reading what was saved.
+        protected static void LoadFirstScene()
+        {
+            if (_scene != null)
+                UnityEngine.Object.Destroy(_scene);
+            _scene = FirstScene.Load();
+        }
+
+        protected static void OpenMenu()
+        {
+            Menu.gameObject.SetActive(false);
+            Menu.gameObject.SetActive(true);
+        }
+
+        protected static void Frames(int count, float seconds)
+        {
+            for (int i = 0; i < count; ++i)
+                PlayerLoop.Frame(seconds);
+        }
+
+        protected static void PressKey()
+        {
+            Rewired.ReInput.GetPlayer(0).Press(24);
+            Frames(1, 0.02f);
+        }
+
+        protected int Count(string text) => Log.ToString().Split(text).Length - 1;
+
+        // What read gives at each physics step, after the game's FixedUpdates and before the
+        // step's waits resume.
+        protected static List<T> EachStep<T>(Func<T> read, int frames, float seconds)
+        {
+            var probe = new GameObject("Probe").AddComponent<Probe>();
+            var seen = new List<T>();
+            probe.Step = () => seen.Add(read());
+            Frames(frames, seconds);
+            return seen;
+        }
+
+        private class Probe : MonoBehaviour
+        {
+            internal Action Step;
+
+            private void FixedUpdate() => Step();
+        }
     }
 }

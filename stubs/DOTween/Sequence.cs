@@ -5,9 +5,7 @@ namespace DG.Tweening
     public enum UpdateType
     {
         Normal,
-        Late,
         Fixed,
-        Manual,
     }
 
     public class Sequence

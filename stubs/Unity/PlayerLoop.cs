@@ -38,10 +38,9 @@ namespace UnityEngine
             {
                 _unsteppedTime -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                // Waits begun during this step end after the next one.
-                var due = Coroutine.Waiting(c => c.wait is WaitForFixedUpdate);
                 Send("FixedUpdate");
-                Coroutine.ResumeAll(due);
+                // Waits begun while these resume end after the next step.
+                Coroutine.ResumeAll(Coroutine.Waiting(c => c.wait is WaitForFixedUpdate));
             }
 
             Time.deltaTime = gameSeconds;
