@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using Battle.PegBehaviour;
 using PeglinMaxSpeed;
+using PeglinMaxSpeed.Core;
 using PeglinUI;
 using PeglinUI.SettingsMenu;
 using UnityEngine;
@@ -32,8 +33,8 @@ while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         Console.WriteLine(Commands);
         continue;
     }
-    Console.WriteLine($"Time scale {Format(Time.timeScale)}, {(TimescaleManager.Instance.isSpedUp ? "sped up" : "not sped up")}, " +
-                      $"Speedup Amount {Format(SettingsManager.Instance.SpeedupLevel)}x.");
+    Console.WriteLine($"Time scale {SpeedOptions.Format(Time.timeScale)}, {(TimescaleManager.Instance.isSpedUp ? "sped up" : "not sped up")}, " +
+                      $"Speedup Amount {SpeedOptions.Format(SettingsManager.Instance.SpeedupLevel)}x.");
 }
 
 bool Run(string[] words)
@@ -100,12 +101,10 @@ void PrintBattle()
     if (orb == null)
         return;
     var flicker = UnityEngine.Object.FindObjectOfType<FlickeringPeg>();
-    Console.WriteLine($"Orb speed {Format(orb.GetComponent<Rigidbody2D>().velocity.magnitude)}, last hit peg {(orb.lastHitPeg == null ? "none" : orb.lastHitPeg.name)}; " +
+    Console.WriteLine($"Orb speed {SpeedOptions.Format(orb.GetComponent<Rigidbody2D>().velocity.magnitude)}, last hit peg {(orb.lastHitPeg == null ? "none" : orb.lastHitPeg.name)}; " +
                       $"slime peg colliders {(UnityEngine.Object.FindObjectOfType<SlimeOnlyPeg>().poppedCollidersEnabled ? "back" : "off")}; " +
                       $"bomb {(UnityEngine.Object.FindObjectOfType<Bomb>().isSetUp ? "set up" : "not set up")}; " +
                       $"flickering peg fade on {flicker.fadeUpdate?.ToString() ?? "none yet"} update, {flicker.updates} Updates; " +
-                      $"long peg timer {Format(UnityEngine.Object.FindObjectOfType<LongPeg>().timer)}s; " +
+                      $"long peg timer {SpeedOptions.Format(UnityEngine.Object.FindObjectOfType<LongPeg>().timer)}s; " +
                       $"ghost orb {UnityEngine.Object.FindObjectOfType<GhostOrbPachinko>().steps} steps.");
 }
-
-static string Format(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);

@@ -63,9 +63,11 @@ namespace BepInEx.Logging
         {
             string line = $"[{level}:{SourceName}] {data}";
             Console.WriteLine(line);
-            Directory.CreateDirectory("BepInEx");
             if (!_started)
+            {
+                Directory.CreateDirectory("BepInEx");
                 File.WriteAllText(LogFile, "");
+            }
             _started = true;
             File.AppendAllText(LogFile, line + Environment.NewLine);
         }

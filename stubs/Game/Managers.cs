@@ -13,6 +13,7 @@ public class SettingsManager : MonoBehaviour
     public float SpeedupLevel;
     public bool SpeedupToggle;
     private float _lastSpeedupLevel;
+    private bool _lastSpeedupToggle;
 
     private void Awake()
     {
@@ -20,6 +21,7 @@ public class SettingsManager : MonoBehaviour
         SpeedupLevel = PlayerPrefs.GetFloat("SpeedupLevel", 2f);
         _lastSpeedupLevel = SpeedupLevel;
         SpeedupToggle = PlayerPrefs.GetInt("SpeedupToggle", 1) == 1;
+        _lastSpeedupToggle = SpeedupToggle;
     }
 
     // A changed setting is saved on the next frame.
@@ -31,8 +33,9 @@ public class SettingsManager : MonoBehaviour
             PlayerPrefs.SetFloat("SpeedupLevel", SpeedupLevel);
             PlayerPrefs.Save();
         }
-        if (SpeedupToggle != (PlayerPrefs.GetInt("SpeedupToggle", 1) == 1))
+        if (SpeedupToggle != _lastSpeedupToggle)
         {
+            _lastSpeedupToggle = SpeedupToggle;
             PlayerPrefs.SetInt("SpeedupToggle", SpeedupToggle ? 1 : 0);
             PlayerPrefs.Save();
         }
