@@ -1,6 +1,5 @@
 using HarmonyLib;
 using UnityEngine;
-using UnityEngine.Scripting;
 
 namespace PeglinMaxSpeed
 {

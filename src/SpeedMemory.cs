@@ -1,4 +1,3 @@
-using Battle;
 using HarmonyLib;
 using PeglinMaxSpeed.Core;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using HarmonyLib;
 using PeglinUI.SettingsMenu;
 using PeglinUI.SettingsMenu.Options;
 using UnityEngine;

@@ -2,7 +2,6 @@ using HarmonyLib;
 using I2.Loc;
 using PeglinMaxSpeed.Core;
 using PeglinUI.SettingsMenu;
-using PeglinUI.SettingsMenu.Options;
 using TMPro;
 using UnityEngine;
 

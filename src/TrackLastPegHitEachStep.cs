@@ -1,7 +1,6 @@
 using System.Collections;
 using HarmonyLib;
 using UnityEngine;
-using UnityEngine.Scripting;
 
 namespace PeglinMaxSpeed
 {

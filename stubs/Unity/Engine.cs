@@ -135,10 +135,3 @@ namespace UnityEngine.UI
     {
     }
 }
-
-namespace UnityEngine.Scripting
-{
-    public sealed class PreserveAttribute : Attribute
-    {
-    }
-}
