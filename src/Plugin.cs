@@ -10,12 +10,9 @@ namespace PeglinMaxSpeed
 {
     // Speeds up Peglin past 3x safely by making the game's per-step logic run once per
     // physics step instead of once per frame, so movement doesn't depend on frame rate.
-    [BepInPlugin("PeglinMaxSpeed", "PeglinMaxSpeed", "1.2.0")]
+    [BepInPlugin(Guid, Name, Version)]
     public class Plugin : BaseUnityPlugin
     {
-        /// <summary>
-        /// Keep these in step with the BepInPlugin attribute, which has to take literals.
-        /// </summary>
         public const string Guid = "PeglinMaxSpeed";
         public const string Name = "PeglinMaxSpeed";
         public const string Version = "1.2.0";
@@ -56,8 +53,8 @@ namespace PeglinMaxSpeed
                 "General", "FixPhysics", true,
                 "Fix the collision bugs the game warns about when sped up to 3x or faster. Has no visible effect at 1x.");
             SpeedsSetting = Config.Bind(
-                "General", "Speeds", "2,3,5,6,10,15",
-                $"Comma-separated speeds offered in Options > Speedup Amount and by the speedup key, in place of the game's own (1.5, 2, 3). 1x (speedup off) is always available. Up to {SpeedOptions.Format(15f)}x. " +
+                "General", "Speeds", SpeedOptions.DefaultSpeeds,
+                $"Comma-separated speeds offered in Options > Speedup Amount and by the speedup key, in place of the game's own (1.5, 2, 3). 1x (speedup off) is always available. Up to {SpeedOptions.Format(SpeedOptions.MaxSpeed)}x. " +
                 "A speed runs at full speed only while your framerate allows it (about 0.1 x fps: 60 fps reaches 6x, 100 fps 10x, 150 fps 15x); above that the game plays at the speed your framerate allows and logs it. Leave empty to keep the game's own speeds.");
             HideSpeedWarning = Config.Bind(
                 "General", "HideSpeedWarning", true,
@@ -79,7 +76,7 @@ namespace PeglinMaxSpeed
             // An unusable list falls back to the game's speeds rather than offering nothing.
             if (unusable)
                 Log.LogWarning($"Speeds \"{SpeedsSetting.Value}\" has no usable speeds (each must be " +
-                               $"above 1 and at most {SpeedOptions.Format(15f)}); using the game's own speeds.");
+                               $"above 1 and at most {SpeedOptions.Format(SpeedOptions.MaxSpeed)}); using the game's own speeds.");
 
             (int count, int skipped) = ApplyPatches();
             // Both values decide the framerate limit that SpeedCeilingWatch reports.
@@ -97,7 +94,7 @@ namespace PeglinMaxSpeed
         // method, variable or pattern is gone) doesn't keep the rest from loading.
         private (int applied, int skipped) ApplyPatches()
         {
-            var harmony = new Harmony("PeglinMaxSpeed");
+            var harmony = new Harmony(Guid);
             int applied = 0;
             int skipped = 0;
             foreach (var type in AccessTools.GetTypesFromAssembly(typeof(Plugin).Assembly))

@@ -27,7 +27,7 @@ namespace PeglinMaxSpeed
             var settings = SettingsManager.Instance;
             float next = SpeedOptions.NextInCycle(Speeds, manager.isSpedUp, settings.SpeedupLevel);
             // Reaching 1x switches speedup off and leaves the saved level at the last speed.
-            if (next == 1f)
+            if (next == SpeedOptions.NormalSpeed)
             {
                 Time.timeScale = 1f;
                 manager.isSpedUp = false;

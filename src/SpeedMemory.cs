@@ -17,7 +17,7 @@ namespace PeglinMaxSpeed
                 return;
 
             // Stored under the mod's own key, apart from the game's settings.
-            PlayerPrefs.SetInt("PeglinMaxSpeed.SpedUp", value ? 1 : 0);
+            PlayerPrefs.SetInt(SpeedMemory.SpedUpKey, value ? 1 : 0);
             PlayerPrefs.Save();
         }
     }
@@ -37,8 +37,8 @@ namespace PeglinMaxSpeed
             if (__instance != TimescaleManager.Instance || SettingsManager.Instance == null)
                 return;
 
-            if (!RunStart.ShouldRestoreSpeedup(Plugin.RememberSpeedup.Value, scene.name == "PostMainMenu",
-                    __instance.isSpedUp, PlayerPrefs.GetInt("PeglinMaxSpeed.SpedUp", 0) == 1))
+            if (!RunStart.ShouldRestoreSpeedup(Plugin.RememberSpeedup.Value, scene.name == SpeedMemory.RunStartScene,
+                    __instance.isSpedUp, PlayerPrefs.GetInt(SpeedMemory.SpedUpKey, 0) == 1))
             {
                 return;
             }
