@@ -1,5 +1,10 @@
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
 using HarmonyLib;
+using PeglinMaxSpeed.Core;
 using UnityEngine;
 
 namespace PeglinMaxSpeed
@@ -17,7 +22,7 @@ namespace PeglinMaxSpeed
 
             // At a 0.02s step, 0.5s becomes 25 waits for a physics step, however many frames those
             // take.
-            return WaitSteps(PeglinMaxSpeed.Core.PhysicsTiming.StepsFor(seconds, Time.fixedDeltaTime));
+            return WaitSteps(PhysicsTiming.StepsFor(seconds, Time.fixedDeltaTime));
         }
 
         private static IEnumerator WaitSteps(int steps)
@@ -46,9 +51,9 @@ namespace PeglinMaxSpeed
     internal class FixedStepRunner : MonoBehaviour
     {
         private Component _owner;
-        private System.Action _step;
+        private Action _step;
 
-        internal static void Attach(Component owner, System.Action step)
+        internal static void Attach(Component owner, Action step)
         {
             // Only a runner already tied to this same component counts, so another behaviour on
             // the object can have its own runner.
@@ -85,22 +90,22 @@ namespace PeglinMaxSpeed
     // Rewrites the waits inside a game coroutine into waits counted in physics steps.
     internal static class WaitTranspiler
     {
-        private static readonly System.Reflection.ConstructorInfo WaitForSecondsCtor =
+        private static readonly ConstructorInfo WaitForSecondsCtor =
             AccessTools.Constructor(typeof(WaitForSeconds), new[] { typeof(float) });
 
         // `yield return new WaitForSeconds(x)` becomes a wait of x game seconds, counted
         // in physics steps (see PhysicsSteps.WaitSeconds).
-        internal static System.Collections.Generic.IEnumerable<CodeInstruction> ReplaceWaitForSeconds(
-            System.Collections.Generic.IEnumerable<CodeInstruction> instructions, System.Reflection.MethodBase original)
+        internal static IEnumerable<CodeInstruction> ReplaceWaitForSeconds(
+            IEnumerable<CodeInstruction> instructions, MethodBase original)
         {
             int replaced = 0;
             foreach (var instruction in instructions)
             {
                 // Only the constructor taking one float is matched; other waits are left alone.
-                if (instruction.Is(System.Reflection.Emit.OpCodes.Newobj, WaitForSecondsCtor))
+                if (instruction.Is(OpCodes.Newobj, WaitForSecondsCtor))
                 {
                     // The seconds already on the stack become the argument of the call.
-                    instruction.opcode = System.Reflection.Emit.OpCodes.Call;
+                    instruction.opcode = OpCodes.Call;
                     instruction.operand = AccessTools.Method(typeof(PhysicsSteps), nameof(PhysicsSteps.WaitSeconds));
                     ++replaced;
                 }
@@ -115,26 +120,26 @@ namespace PeglinMaxSpeed
 
         // Replaces the coroutine's first frame wait (`yield return null`) with
         // PhysicsSteps.NextStep(), so the code after it runs after a physics step.
-        internal static System.Collections.Generic.IEnumerable<CodeInstruction> ReplaceFirstFrameWait(
-            System.Collections.Generic.IEnumerable<CodeInstruction> instructions, System.Reflection.MethodBase original)
+        internal static IEnumerable<CodeInstruction> ReplaceFirstFrameWait(
+            IEnumerable<CodeInstruction> instructions, MethodBase original)
         {
             // Materialised into a list so the pair test can look one instruction ahead and return
             // early.
-            var code = new System.Collections.Generic.List<CodeInstruction>(instructions);
+            var code = new List<CodeInstruction>(instructions);
 
             // The first |null| stored into the coroutine's current value.
             for (int i = 0; i < code.Count - 1; ++i)
             {
                 // In a compiled iterator, `yield return null` loads null and stores it into the
                 // current-value field; that pair is matched.
-                if (code[i].opcode == System.Reflection.Emit.OpCodes.Ldnull &&
-                    code[i + 1].opcode == System.Reflection.Emit.OpCodes.Stfld &&
-                    (code[i + 1].operand as System.Reflection.FieldInfo)?.Name.Contains("current") == true)
+                if (code[i].opcode == OpCodes.Ldnull &&
+                    code[i + 1].opcode == OpCodes.Stfld &&
+                    (code[i + 1].operand as FieldInfo)?.Name.Contains("current") == true)
                 {
                     // Labels move onto the new call so jumps that targeted the old null load still
                     // land here.
                     code[i] = new CodeInstruction(
-                        System.Reflection.Emit.OpCodes.Call,
+                        OpCodes.Call,
                         AccessTools.Method(typeof(PhysicsSteps), nameof(PhysicsSteps.NextStep))).MoveLabelsFrom(code[i]);
                     return code;
                 }

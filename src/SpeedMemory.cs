@@ -1,5 +1,8 @@
+using System.Linq;
 using HarmonyLib;
 using PeglinMaxSpeed.Core;
+using PeglinUI.SettingsMenu;
+using PeglinUI.SettingsMenu.Options;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -75,10 +78,10 @@ namespace PeglinMaxSpeed
 
     // Offers the configured speeds in the options menu's Speedup Amount, labelled after the
     // menu's last entry.
-    [HarmonyPatch(typeof(PeglinUI.SettingsMenu.OptionsMenu), "OnEnable")]
+    [HarmonyPatch(typeof(OptionsMenu), "OnEnable")]
     internal static class SetSpeedOptionsPatch
     {
-        private static void Prefix(PeglinUI.SettingsMenu.OptionsMenu __instance)
+        private static void Prefix(OptionsMenu __instance)
         {
             var option = __instance.SpeedupAmountOption;
             // Labels and values are matched by index, so any other layout is left untouched.
@@ -101,15 +104,15 @@ namespace PeglinMaxSpeed
             var previousValues = option.FloatValues;
             (float[] values, var items) = SpeedOptions.Choose(
                 option.FloatValues, option.textItems, Plugin.Speeds,
-                speed => new PeglinUI.SettingsMenu.Options.CarouselTextItem
+                speed => new CarouselTextItem
                 {
                     item = SpeedOptions.Label(templateText, templateValue, speed), isTranslatable = false,
                 });
             option.FloatValues = values;
             option.textItems = items;
             // Logged only when the list changed, not on every opening of the menu.
-            if (!System.Linq.Enumerable.SequenceEqual(values, previousValues))
-                ModLog.Info("Speed options: " + string.Join(", ", System.Linq.Enumerable.Select(values, SpeedOptions.Format)) + ".");
+            if (!values.SequenceEqual(previousValues))
+                ModLog.Info("Speed options: " + string.Join(", ", values.Select(SpeedOptions.Format)) + ".");
         }
     }
 

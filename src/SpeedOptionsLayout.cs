@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PeglinUI.SettingsMenu;
 using PeglinUI.SettingsMenu.Options;
 using UnityEngine;
@@ -91,7 +92,7 @@ namespace PeglinMaxSpeed
         /// </summary>
         private static Transform CommonParent(Transform a, Transform b)
         {
-            System.Collections.Generic.HashSet<Transform> chain = new System.Collections.Generic.HashSet<Transform>();
+            HashSet<Transform> chain = new HashSet<Transform>();
             for (Transform t = a; t != null; t = t.parent)
                 chain.Add(t);
             for (Transform t = b; t != null; t = t.parent)
