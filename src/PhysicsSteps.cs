@@ -58,8 +58,7 @@ namespace PeglinMaxSpeed
             // Only a runner already tied to this same component counts, so another behaviour on
             // the object can have its own runner.
             bool alreadyAttached = false;
-            var existing = owner.GetComponents<FixedStepRunner>();
-            foreach (var runner in existing)
+            foreach (var runner in owner.GetComponents<FixedStepRunner>())
             {
                 if (runner._owner == owner)
                 {
