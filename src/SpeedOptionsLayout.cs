@@ -57,11 +57,11 @@ namespace PeglinMaxSpeed
             int amountIndex = amountRow.GetSiblingIndex();
             // The warning counts only if it is a direct child of the same parent and sits in the
             // very next slot; anywhere else it is ignored.
-            bool separateVanillaRow = IsDirectlyAfter(parent, menu.SpeedupWarning, amountIndex);
+            bool warningBelowAmount = IsDirectlyAfter(parent, menu.SpeedupWarning, amountIndex);
 
             // Example: amount at 3 with the warning at 4 gives a target of 5; without the warning,
             // 4.
-            int target = amountIndex + (separateVanillaRow ? 2 : 1);
+            int target = amountIndex + (warningBelowAmount ? 2 : 1);
 
             // Once the control is pulled out from above, the rows beneath it have shifted up by one.
             if (controlsRow.GetSiblingIndex() < amountIndex)
